@@ -51,7 +51,7 @@ namespace PnToModbusConfigurationTool.Utils
         }
 
 
-        public static string IncrementIpAddress(string ipAddressString)
+        public static string IncrementIpAddress(this string ipAddressString)
         {
             var ipBytes = IPAddress.Parse(ipAddressString).GetAddressBytes();
 

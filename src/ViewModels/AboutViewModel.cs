@@ -1,6 +1,5 @@
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.DataAnnotations;
-using DevExpress.Mvvm.ModuleInjection;
 using PnToModbusConfigurationTool.Models.POCO;
 using System;
 using System.Diagnostics;

@@ -381,8 +381,8 @@ namespace PnToModbusConfigurationTool.ViewModels {
         }
 
         private COMSlotSetting GetFixedCOMSlotSetting() {
-            // Returns the first fixed row or null. COMSlotSettings must be non-null here, or the
-            // foreach throws.
+            // Returns the first fixed row or null; a null list has none.
+            if (COMSlotSettings == null) return null;
             foreach (var item in COMSlotSettings) {
                 if (CheckIsFixedDefaultItem(item)) {
                     return item;

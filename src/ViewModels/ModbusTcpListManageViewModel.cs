@@ -1,7 +1,6 @@
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.DataAnnotations;
 using DevExpress.Mvvm.POCO;
-using DevExpress.Xpf.Data;
 using DevExpress.Xpf.Grid;
 using PnToModbusConfigurationTool.Models.Observable;
 using PnToModbusConfigurationTool.Utils;

@@ -4,7 +4,6 @@ using DevExpress.Mvvm.POCO;
 using Microsoft.Extensions.Hosting;
 using NLog;
 using PnToModbusConfigurationTool.AppContext;
-using PnToModbusConfigurationTool.Events;
 using PnToModbusConfigurationTool.Models.Enums;
 using PnToModbusConfigurationTool.Models.Observable;
 using PnToModbusConfigurationTool.Models.POCO;
@@ -178,7 +177,7 @@ namespace PnToModbusConfigurationTool.ViewModels
                     bool finished = false;
                     this._wrapper = new ConfigWrapper(ConfigWrapper.Mode.OnePackage);
                     this._wrapper.ModbusType = MainVM.ModbusType;
-                    if (MainVM.ModbusType == ModbusTypes.从站)
+                    if (MainVM.ModbusType == ModbusTypes.ModbusRS485)
                     {
                         this._wrapper.Build(MainVM.ModbusParametersSettingGroup, MainVM.COMSlotSettings, MainVM.LocalIPLayout);
                     }

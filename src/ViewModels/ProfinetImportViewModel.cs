@@ -52,6 +52,7 @@ namespace PnToModbusConfigurationTool.ViewModels
             try
             {
                 MainVM.PnVendorInfo = Converter.From(orgData);
+                MainVM.PatchFixedPNModule(MainVM.PnVendorInfo.Input);
                 UserSelectedFile = fullFilePath;
                 return true;
             }

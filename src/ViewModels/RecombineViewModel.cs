@@ -214,7 +214,7 @@ namespace PnToModbusConfigurationTool.ViewModels
             cSlot.modbus_sizeof = 0;
             // The two serial-style types keep the COM port selector. Other types use the TCP
             // index, clamped to 0 when negative and stored both as comPort and ModbusTcpIndex.
-            if (MainVM.ModbusType == ModbusTypes.自由口 || MainVM.ModbusType == ModbusTypes.Modbus)
+            if (MainVM.ModbusType == ModbusTypes.自由口 || MainVM.ModbusType == ModbusTypes.ModbusRS485)
             {
                 cSlot.comPort = COMPort;
             }

@@ -1,0 +1,9 @@
+namespace PnToModbusConfigurationTool.Dialog.dialogBoxView
+{
+    /// <summary>
+    /// Parameter of RecombineViewModel.ValidateRegisterLength.
+    /// </summary>
+    public class UIValidationArgs
+    {
+    }
+}

@@ -1,15 +1,10 @@
-// Stand-in for the DevExpress MVVM library: BindableBase, property storage with change notification.
-using System;
-using System.Collections.Generic;
+// Stand-in for the DevExpress MVVM library: BindableBase (property storage with change notification) and ViewModelBase.
 using System.ComponentModel;
 using System.Linq.Expressions;
 
 namespace DevExpress.Mvvm
 {
-    /// <summary>
-    /// INotifyPropertyChanged with values kept in a dictionary by property name, read and written
-    /// through expressions naming the property: <c>GetProperty(() => Name)</c>.
-    /// </summary>
+    // Values kept by property name, named by expressions: GetProperty(() => Name).
     public abstract class BindableBase : INotifyPropertyChanged
     {
         private readonly Dictionary<string, object> propertyBag = new Dictionary<string, object>();
@@ -18,24 +13,19 @@ namespace DevExpress.Mvvm
 
         protected T GetProperty<T>(Expression<Func<T>> expression)
         {
-            string name = GetPropertyName(expression);
             lock (propertyBag)
             {
-                return propertyBag.TryGetValue(name, out object value) ? (T)value : default(T);
+                return propertyBag.TryGetValue(((MemberExpression)expression.Body).Member.Name, out object value) ? (T)value : default(T);
             }
         }
 
-        /// <summary>
-        /// Stores the value and raises PropertyChanged when it differs from the stored one; returns
-        /// whether it changed.
-        /// </summary>
+        // Stores the value and raises PropertyChanged when it differs from the stored one.
         protected bool SetProperty<T>(Expression<Func<T>> expression, T value)
         {
-            string name = GetPropertyName(expression);
+            string name = ((MemberExpression)expression.Body).Member.Name;
             lock (propertyBag)
             {
-                T current = propertyBag.TryGetValue(name, out object stored) ? (T)stored : default(T);
-                if (EqualityComparer<T>.Default.Equals(current, value))
+                if (EqualityComparer<T>.Default.Equals(GetProperty(expression), value))
                 {
                     return false;
                 }
@@ -45,27 +35,42 @@ namespace DevExpress.Mvvm
             return true;
         }
 
-        protected void RaisePropertyChanged(string propertyName)
+        protected internal void RaisePropertyChanged(string propertyName)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
+    }
 
-        internal static string GetPropertyName<T>(Expression<Func<T>> expression)
+    public abstract class ViewModelBase : BindableBase, ISupportServices, ISupportParentViewModel
+    {
+        private object parentViewModel;
+
+        protected ViewModelBase()
         {
-            if (expression == null)
-            {
-                throw new ArgumentNullException(nameof(expression));
-            }
-            Expression body = expression.Body;
-            while (body is UnaryExpression unary && (unary.NodeType == ExpressionType.Convert || unary.NodeType == ExpressionType.ConvertChecked))
-            {
-                body = unary.Operand;
-            }
-            if (body is MemberExpression member)
-            {
-                return member.Member.Name;
-            }
-            throw new ArgumentException("The expression must name a property, as in () => Name.", nameof(expression));
+            ServiceContainer = new ServiceContainer(this);
+        }
+
+        object ISupportParentViewModel.ParentViewModel
+        {
+            get { return parentViewModel; }
+            set { parentViewModel = value; }
+        }
+
+        IServiceContainer ISupportServices.ServiceContainer
+        {
+            get { return ServiceContainer; }
+        }
+
+        protected IServiceContainer ServiceContainer { get; }
+
+        protected T GetService<T>(ServiceSearchMode searchMode = ServiceSearchMode.PreferLocal) where T : class
+        {
+            return ServiceContainer.GetService<T>(searchMode);
+        }
+
+        // Meant for the design surface; never called here.
+        protected virtual void OnInitializeInDesignMode()
+        {
         }
     }
 }

@@ -1,12 +1,7 @@
 // Stand-in for the DevExpress MVVM library: service containers of view models and the search through parent view models.
-using System;
-using System.Collections.Generic;
-
 namespace DevExpress.Mvvm
 {
-    /// <summary>
-    /// Where GetService looks first. ByInterface searches like PreferLocal here.
-    /// </summary>
+    // ByInterface searches like PreferLocal here.
     public enum ServiceSearchMode
     {
         PreferLocal,
@@ -29,22 +24,13 @@ namespace DevExpress.Mvvm
     {
         void RegisterService(object service);
 
-        void UnregisterService(object service);
-
         T GetService<T>(ServiceSearchMode searchMode = ServiceSearchMode.PreferLocal) where T : class;
     }
 
-    /// <summary>
-    /// The services of one view model (its owner). A search looks through the services registered
-    /// here, in the order they were registered, for the first one assignable to T, and through the
-    /// container of the owner's parent view model (owner as ISupportParentViewModel, its
-    /// ParentViewModel as ISupportServices), which searches its own parent in turn. PreferParents
-    /// looks at the parents first, the other modes here first; LocalOnly only here.
-    /// </summary>
+    // The services of one view model: the first one registered that is a T, searched here and in
+    // the container of the owner's parent view model (PreferParents there first; LocalOnly only here).
     public class ServiceContainer : IServiceContainer
     {
-        private const int MaxParentDepth = 64;
-
         private readonly object owner;
         private readonly List<object> services = new List<object>();
 
@@ -53,15 +39,8 @@ namespace DevExpress.Mvvm
             this.owner = owner;
         }
 
-        /// <summary>
-        /// Adds the service; a service already registered here is not added again.
-        /// </summary>
         public void RegisterService(object service)
         {
-            if (service == null)
-            {
-                throw new ArgumentNullException(nameof(service));
-            }
             lock (services)
             {
                 if (!services.Contains(service))
@@ -71,64 +50,19 @@ namespace DevExpress.Mvvm
             }
         }
 
-        public void UnregisterService(object service)
-        {
-            lock (services)
-            {
-                services.Remove(service);
-            }
-        }
-
         public T GetService<T>(ServiceSearchMode searchMode = ServiceSearchMode.PreferLocal) where T : class
         {
-            return Find<T>(searchMode, 0);
-        }
-
-        private T Find<T>(ServiceSearchMode searchMode, int depth) where T : class
-        {
-            switch (searchMode)
-            {
-                case ServiceSearchMode.LocalOnly:
-                    return FindLocal<T>();
-                case ServiceSearchMode.PreferParents:
-                    return FindInParent<T>(searchMode, depth) ?? FindLocal<T>();
-                default:
-                    return FindLocal<T>() ?? FindInParent<T>(searchMode, depth);
-            }
-        }
-
-        private T FindLocal<T>() where T : class
-        {
+            T local;
             lock (services)
             {
-                foreach (object service in services)
-                {
-                    if (service is T found)
-                    {
-                        return found;
-                    }
-                }
+                local = services.OfType<T>().FirstOrDefault();
             }
-            return null;
-        }
-
-        private T FindInParent<T>(ServiceSearchMode searchMode, int depth) where T : class
-        {
-            if (depth >= MaxParentDepth)
+            T Parent() => ((owner as ISupportParentViewModel)?.ParentViewModel as ISupportServices)?.ServiceContainer.GetService<T>(searchMode);
+            if (searchMode == ServiceSearchMode.LocalOnly)
             {
-                return null;
+                return local;
             }
-            var parent = (owner as ISupportParentViewModel)?.ParentViewModel as ISupportServices;
-            if (parent == null || ReferenceEquals(parent, owner))
-            {
-                return null;
-            }
-            IServiceContainer container = parent.ServiceContainer;
-            if (container is ServiceContainer parentContainer)
-            {
-                return parentContainer.Find<T>(searchMode, depth + 1);
-            }
-            return container?.GetService<T>(searchMode);
+            return searchMode == ServiceSearchMode.PreferParents ? Parent() ?? local : local ?? Parent();
         }
     }
 }

@@ -1,33 +1,33 @@
 // Stand-in for the DevExpress MVVM library: the service interfaces that view models ask for, and their helpers.
-using System;
 using System.IO;
 
 namespace DevExpress.Mvvm
 {
+    // The values are those of WPF's MessageBoxButton, MessageBoxImage and MessageBoxResult.
     public enum MessageButton
     {
-        OK,
-        OKCancel,
-        YesNo,
-        YesNoCancel
+        OK = 0,
+        OKCancel = 1,
+        YesNoCancel = 3,
+        YesNo = 4
     }
 
     public enum MessageIcon
     {
-        None,
-        Error,
-        Question,
-        Warning,
-        Information
+        None = 0,
+        Error = 16,
+        Question = 32,
+        Warning = 48,
+        Information = 64
     }
 
     public enum MessageResult
     {
-        None,
-        OK,
-        Cancel,
-        Yes,
-        No
+        None = 0,
+        OK = 1,
+        Cancel = 2,
+        Yes = 6,
+        No = 7
     }
 
     public interface IMessageBoxService
@@ -37,9 +37,6 @@ namespace DevExpress.Mvvm
 
     public static class MessageBoxServiceExtensions
     {
-        /// <summary>
-        /// Shows the text with an OK button, no caption and no icon.
-        /// </summary>
         public static MessageResult ShowMessage(this IMessageBoxService service, string messageBoxText)
         {
             return ShowMessage(service, messageBoxText, string.Empty, MessageButton.OK, MessageIcon.None);
@@ -47,17 +44,10 @@ namespace DevExpress.Mvvm
 
         public static MessageResult ShowMessage(this IMessageBoxService service, string messageBoxText, string caption, MessageButton button, MessageIcon icon)
         {
-            if (service == null)
-            {
-                throw new ArgumentNullException(nameof(service));
-            }
             return service.Show(messageBoxText, caption, button, icon, MessageResult.None);
         }
     }
 
-    /// <summary>
-    /// A file chosen in a file dialog.
-    /// </summary>
     public interface IFileInfo
     {
         string Name { get; }
@@ -67,30 +57,16 @@ namespace DevExpress.Mvvm
 
     public static class FileInfoExtensions
     {
-        /// <summary>
-        /// The file's full path: DirectoryName and Name combined.
-        /// </summary>
         public static string GetFullName(this IFileInfo fileInfo)
         {
-            if (fileInfo == null)
-            {
-                throw new ArgumentNullException(nameof(fileInfo));
-            }
             return Path.Combine(fileInfo.DirectoryName ?? string.Empty, fileInfo.Name ?? string.Empty);
         }
     }
 
-    /// <summary>
-    /// IFileInfo for a path, as the file dialog services give it.
-    /// </summary>
     public class FileInfoWrapper : IFileInfo
     {
         public FileInfoWrapper(string fullName)
         {
-            if (fullName == null)
-            {
-                throw new ArgumentNullException(nameof(fullName));
-            }
             Name = Path.GetFileName(fullName);
             DirectoryName = Path.GetDirectoryName(fullName);
         }
@@ -102,9 +78,7 @@ namespace DevExpress.Mvvm
 
     public interface IOpenFileDialogService
     {
-        /// <summary>
-        /// Shows the dialog; true when the user chose a file, which File then gives.
-        /// </summary>
+        // True when the user chose a file, which File then gives.
         bool ShowDialog();
 
         IFileInfo File { get; }
@@ -114,9 +88,6 @@ namespace DevExpress.Mvvm
     {
         string DefaultFileName { get; set; }
 
-        /// <summary>
-        /// Shows the dialog; true when the user chose a file, which File then gives.
-        /// </summary>
         bool ShowDialog();
 
         IFileInfo File { get; }
@@ -124,9 +95,7 @@ namespace DevExpress.Mvvm
 
     public interface IDispatcherService
     {
-        /// <summary>
-        /// Runs the action on the view's UI thread and returns when it has run.
-        /// </summary>
+        // Runs the action on the view's UI thread and returns when it has run.
         void Invoke(Action action);
     }
 }

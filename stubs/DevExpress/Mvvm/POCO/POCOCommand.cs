@@ -1,6 +1,4 @@
 // Stand-in for the DevExpress MVVM library: the commands that ViewModelSource's subclasses expose for their methods.
-using System;
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
 using System.Reflection;
@@ -9,200 +7,86 @@ using System.Windows.Input;
 
 namespace DevExpress.Mvvm.POCO
 {
-    /// <summary>
-    /// Gives the [Name]Command properties of ViewModelSource's subclasses their commands, one per
-    /// view model and method, made on first use. Not meant to be called directly.
-    /// </summary>
-    [EditorBrowsable(EditorBrowsableState.Never)]
-    public static class POCOCommandHelper
-    {
-        private static readonly ConditionalWeakTable<object, Dictionary<string, ICommand>> commands = new ConditionalWeakTable<object, Dictionary<string, ICommand>>();
-
-        public static ICommand GetCommand(object owner, string methodName)
-        {
-            if (owner == null)
-            {
-                throw new ArgumentNullException(nameof(owner));
-            }
-            Dictionary<string, ICommand> byName = commands.GetValue(owner, _ => new Dictionary<string, ICommand>());
-            lock (byName)
-            {
-                if (!byName.TryGetValue(methodName, out ICommand command))
-                {
-                    CommandMethods methods = POCOTypeBuilder.GetCommandMethods(owner.GetType(), methodName);
-                    command = new POCOCommand(owner, methods.Method, methods.CanExecuteMethod);
-                    byName.Add(methodName, command);
-                }
-                return command;
-            }
-        }
-    }
-
-    /// <summary>
-    /// Calls a view model's method. The command parameter is converted to the method's parameter
-    /// type (see ParameterConverter); when it cannot be, Execute does nothing and CanExecute is
-    /// false. CanExecute calls the Can method where there is one, else is true. CanExecuteChanged
-    /// is WPF's CommandManager.RequerySuggested, so the views query CanExecute again after input.
-    /// </summary>
+    // Calls the method, and Can<Method> where there is one, with the parameter converted to the
+    // method's parameter type; a parameter that does not convert is not executed. CanExecuteChanged
+    // is WPF's CommandManager.RequerySuggested.
     internal sealed class POCOCommand : ICommand
     {
         private readonly object owner;
         private readonly MethodInfo method;
         private readonly MethodInfo canExecuteMethod;
 
-        public POCOCommand(object owner, MethodInfo method, MethodInfo canExecuteMethod)
+        public POCOCommand(object owner, MethodInfo method)
         {
             this.owner = owner;
             this.method = method;
-            this.canExecuteMethod = canExecuteMethod;
+            canExecuteMethod = owner.GetType().GetMethods().FirstOrDefault(m => m.Name == "Can" + method.Name && m.ReturnType == typeof(bool) && m.GetParameters().Length <= 1);
         }
 
         public event EventHandler CanExecuteChanged
         {
-            add
-            {
-                if (value != null)
-                {
-                    AddRequerySuggested(value);
-                }
-            }
-            remove
-            {
-                if (value != null)
-                {
-                    RemoveRequerySuggested(value);
-                }
-            }
+            add { Hook(value, true); }
+            remove { Hook(value, false); }
         }
 
         public bool CanExecute(object parameter)
         {
-            if (canExecuteMethod == null)
-            {
-                return true;
-            }
-            if (!TryGetArguments(canExecuteMethod, parameter, out object[] arguments))
-            {
-                return false;
-            }
-            return (bool)canExecuteMethod.Invoke(owner, BindingFlags.DoNotWrapExceptions, null, arguments, null);
+            return canExecuteMethod == null || TryGetArguments(canExecuteMethod, parameter, out object[] arguments) && (bool)Invoke(canExecuteMethod, arguments);
         }
 
         public void Execute(object parameter)
         {
-            if (!TryGetArguments(method, parameter, out object[] arguments))
+            if (TryGetArguments(method, parameter, out object[] arguments))
             {
-                return;
+                Invoke(method, arguments);
             }
-            method.Invoke(owner, BindingFlags.DoNotWrapExceptions, null, arguments, null);
         }
 
+        private object Invoke(MethodInfo target, object[] arguments)
+        {
+            return target.Invoke(owner, BindingFlags.DoNotWrapExceptions, null, arguments, null);
+        }
+
+        // Null gives null (a value type's default), an instance of the type or of a Nullable's
+        // underlying type is taken as it is, a string goes through the type's TypeConverter, other
+        // values through Convert.ChangeType.
         private static bool TryGetArguments(MethodInfo target, object parameter, out object[] arguments)
         {
             ParameterInfo[] parameters = target.GetParameters();
+            arguments = new object[parameters.Length];
             if (parameters.Length == 0)
             {
-                arguments = Array.Empty<object>();
                 return true;
             }
-            if (ParameterConverter.TryConvert(parameter, parameters[0].ParameterType, out object converted))
-            {
-                arguments = new[] { converted };
-                return true;
-            }
-            arguments = null;
-            return false;
-        }
-
-        // Kept apart from the event accessors, and not inlined, so that WPF's PresentationCore is
-        // loaded only when something subscribes, as WPF's command sources do; code that never
-        // subscribes runs without WPF.
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private static void AddRequerySuggested(EventHandler handler)
-        {
-            CommandManager.RequerySuggested += handler;
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private static void RemoveRequerySuggested(EventHandler handler)
-        {
-            CommandManager.RequerySuggested -= handler;
-        }
-    }
-
-    /// <summary>
-    /// Converts a command parameter to a method's parameter type: null gives null (or the default
-    /// of a value type), an instance of the type is taken as it is, a Nullable target converts to
-    /// its underlying type, an empty string to a nullable or reference target gives null, strings go
-    /// through the type's TypeConverter, other IConvertible values through Convert.ChangeType,
-    /// and anything else through the TypeConverters of either type.
-    /// </summary>
-    internal static class ParameterConverter
-    {
-        public static bool TryConvert(object value, Type targetType, out object result)
-        {
-            Type underlying = Nullable.GetUnderlyingType(targetType);
-            bool acceptsNull = !targetType.IsValueType || underlying != null;
-            Type type = underlying ?? targetType;
-            result = null;
-            if (value == null)
-            {
-                if (!acceptsNull)
-                {
-                    result = Activator.CreateInstance(targetType);
-                }
-                return true;
-            }
-            if (targetType.IsInstanceOfType(value) || type.IsInstanceOfType(value))
-            {
-                result = value;
-                return true;
-            }
+            Type type = parameters[0].ParameterType;
+            Type underlying = Nullable.GetUnderlyingType(type) ?? type;
             try
             {
-                if (value is string text)
-                {
-                    if (acceptsNull && string.IsNullOrWhiteSpace(text))
-                    {
-                        return true;
-                    }
-                    TypeConverter converter = TypeDescriptor.GetConverter(type);
-                    if (converter.CanConvertFrom(typeof(string)))
-                    {
-                        result = converter.ConvertFromInvariantString(text);
-                        return result != null || acceptsNull;
-                    }
-                }
-                if (type.IsEnum)
-                {
-                    result = Enum.ToObject(type, value);
-                    return true;
-                }
-                if (value is IConvertible && typeof(IConvertible).IsAssignableFrom(type))
-                {
-                    result = Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
-                    return true;
-                }
-                TypeConverter targetConverter = TypeDescriptor.GetConverter(type);
-                if (targetConverter.CanConvertFrom(value.GetType()))
-                {
-                    result = targetConverter.ConvertFrom(null, CultureInfo.InvariantCulture, value);
-                    return result != null || acceptsNull;
-                }
-                TypeConverter sourceConverter = TypeDescriptor.GetConverter(value.GetType());
-                if (sourceConverter.CanConvertTo(type))
-                {
-                    result = sourceConverter.ConvertTo(null, CultureInfo.InvariantCulture, value, type);
-                    return result != null || acceptsNull;
-                }
+                arguments[0] = parameter == null ? (underlying == type && type.IsValueType ? Activator.CreateInstance(type) : null)
+                    : underlying.IsInstanceOfType(parameter) ? parameter
+                    : parameter is string text ? TypeDescriptor.GetConverter(type).ConvertFromInvariantString(text)
+                    : Convert.ChangeType(parameter, underlying, CultureInfo.InvariantCulture);
+                return true;
             }
             catch (Exception)
             {
-                // Parse and cast failures (TypeConverters wrap theirs in various exception types)
-                // mean the parameter does not fit.
+                return false;
             }
-            result = null;
-            return false;
+        }
+
+        // Apart from the event accessors and not inlined, so that code that never subscribes (tests
+        // on Linux) does not load WPF.
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void Hook(EventHandler handler, bool add)
+        {
+            if (add)
+            {
+                CommandManager.RequerySuggested += handler;
+            }
+            else
+            {
+                CommandManager.RequerySuggested -= handler;
+            }
         }
     }
 }

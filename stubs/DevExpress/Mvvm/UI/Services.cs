@@ -1,224 +1,141 @@
-// Stand-in for the DevExpress MVVM library: the view services (message box, file dialogs, dispatcher) on WPF.
-using System;
+// Stand-in for the DevExpress MVVM library: the view services (message box, file dialogs, dispatcher) on WPF, and the view helpers.
 using System.Windows;
-using System.Windows.Threading;
+using System.Windows.Markup;
+using DevExpress.Mvvm.POCO;
+using DevExpress.Mvvm.UI.Interactivity;
 using Microsoft.Win32;
 
 namespace DevExpress.Mvvm.UI
 {
-    /// <summary>
-    /// IMessageBoxService on System.Windows.MessageBox, owned by the element's window and shown on
-    /// its UI thread.
-    /// </summary>
+    // A service in an element's Interaction.Behaviors: registers itself in the ServiceContainer of
+    // the element's DataContext, now and whenever the DataContext changes.
+    public abstract class ServiceBase : Behavior<FrameworkElement>
+    {
+        protected override void OnAttached()
+        {
+            AssociatedObject.DataContextChanged += (sender, e) => Register(e.NewValue);
+            Register(AssociatedObject.DataContext);
+        }
+
+        private void Register(object dataContext)
+        {
+            (dataContext as ISupportServices)?.ServiceContainer.RegisterService(this);
+        }
+    }
+
     public class MessageBoxService : ServiceBase, IMessageBoxService
     {
         public MessageResult Show(string messageBoxText, string caption, MessageButton button, MessageIcon icon, MessageResult defaultResult)
         {
-            if (!Dispatcher.CheckAccess())
+            return Dispatcher.Invoke(() =>
             {
-                return Dispatcher.Invoke(() => Show(messageBoxText, caption, button, icon, defaultResult));
-            }
-            Window owner = GetOwnerWindow();
-            MessageBoxResult result = owner != null
-                ? MessageBox.Show(owner, messageBoxText, caption ?? string.Empty, ToButton(button), ToImage(icon), ToResult(defaultResult))
-                : MessageBox.Show(messageBoxText, caption ?? string.Empty, ToButton(button), ToImage(icon), ToResult(defaultResult));
-            return FromResult(result);
-        }
-
-        protected override Freezable CreateInstanceCore()
-        {
-            return new MessageBoxService();
-        }
-
-        private static MessageBoxButton ToButton(MessageButton button)
-        {
-            switch (button)
-            {
-                case MessageButton.OKCancel:
-                    return MessageBoxButton.OKCancel;
-                case MessageButton.YesNo:
-                    return MessageBoxButton.YesNo;
-                case MessageButton.YesNoCancel:
-                    return MessageBoxButton.YesNoCancel;
-                default:
-                    return MessageBoxButton.OK;
-            }
-        }
-
-        private static MessageBoxImage ToImage(MessageIcon icon)
-        {
-            switch (icon)
-            {
-                case MessageIcon.Error:
-                    return MessageBoxImage.Error;
-                case MessageIcon.Question:
-                    return MessageBoxImage.Question;
-                case MessageIcon.Warning:
-                    return MessageBoxImage.Warning;
-                case MessageIcon.Information:
-                    return MessageBoxImage.Information;
-                default:
-                    return MessageBoxImage.None;
-            }
-        }
-
-        private static MessageBoxResult ToResult(MessageResult result)
-        {
-            switch (result)
-            {
-                case MessageResult.OK:
-                    return MessageBoxResult.OK;
-                case MessageResult.Cancel:
-                    return MessageBoxResult.Cancel;
-                case MessageResult.Yes:
-                    return MessageBoxResult.Yes;
-                case MessageResult.No:
-                    return MessageBoxResult.No;
-                default:
-                    return MessageBoxResult.None;
-            }
-        }
-
-        private static MessageResult FromResult(MessageBoxResult result)
-        {
-            switch (result)
-            {
-                case MessageBoxResult.OK:
-                    return MessageResult.OK;
-                case MessageBoxResult.Cancel:
-                    return MessageResult.Cancel;
-                case MessageBoxResult.Yes:
-                    return MessageResult.Yes;
-                case MessageBoxResult.No:
-                    return MessageResult.No;
-                default:
-                    return MessageResult.None;
-            }
+                Window owner = Window.GetWindow(AssociatedObject);
+                var buttons = (MessageBoxButton)button;
+                var image = (MessageBoxImage)icon;
+                var result = (MessageBoxResult)defaultResult;
+                return (MessageResult)(owner != null ? MessageBox.Show(owner, messageBoxText, caption, buttons, image, result) : MessageBox.Show(messageBoxText, caption, buttons, image, result));
+            });
         }
     }
 
-    /// <summary>
-    /// IOpenFileDialogService on Microsoft.Win32.OpenFileDialog, owned by the element's window.
-    /// </summary>
-    public class OpenFileDialogService : ServiceBase, IOpenFileDialogService
+    // The dialogs are owned by the element's window.
+    public abstract class FileDialogServiceBase : ServiceBase
     {
         public string Filter { get; set; }
-
-        public string Title { get; set; }
 
         public IFileInfo File { get; private set; }
 
-        public bool ShowDialog()
+        protected bool Show(FileDialog dialog)
         {
-            if (!Dispatcher.CheckAccess())
+            dialog.Filter = Filter;
+            if (dialog.ShowDialog(Window.GetWindow(AssociatedObject)) != true)
             {
-                return Dispatcher.Invoke(ShowDialog);
+                return false;
             }
-            var dialog = new OpenFileDialog();
-            if (Filter != null)
-            {
-                dialog.Filter = Filter;
-            }
-            if (Title != null)
-            {
-                dialog.Title = Title;
-            }
-            Window owner = GetOwnerWindow();
-            bool? result = owner != null ? dialog.ShowDialog(owner) : dialog.ShowDialog();
-            if (result == true)
-            {
-                File = new FileInfoWrapper(dialog.FileName);
-                return true;
-            }
-            return false;
-        }
-
-        protected override Freezable CreateInstanceCore()
-        {
-            return new OpenFileDialogService();
+            File = new FileInfoWrapper(dialog.FileName);
+            return true;
         }
     }
 
-    /// <summary>
-    /// ISaveFileDialogService on Microsoft.Win32.SaveFileDialog, owned by the element's window;
-    /// DefaultFileName is the name the dialog proposes.
-    /// </summary>
-    public class SaveFileDialogService : ServiceBase, ISaveFileDialogService
+    public class OpenFileDialogService : FileDialogServiceBase, IOpenFileDialogService
     {
-        public string Filter { get; set; }
+        public bool ShowDialog()
+        {
+            return Show(new OpenFileDialog());
+        }
+    }
 
+    public class SaveFileDialogService : FileDialogServiceBase, ISaveFileDialogService
+    {
         public string DefaultExt { get; set; }
 
         public string DefaultFileName { get; set; }
 
-        public string Title { get; set; }
-
-        public IFileInfo File { get; private set; }
-
         public bool ShowDialog()
         {
-            if (!Dispatcher.CheckAccess())
-            {
-                return Dispatcher.Invoke(ShowDialog);
-            }
-            var dialog = new SaveFileDialog();
-            if (Filter != null)
-            {
-                dialog.Filter = Filter;
-            }
-            if (DefaultExt != null)
-            {
-                dialog.DefaultExt = DefaultExt;
-            }
-            if (DefaultFileName != null)
-            {
-                dialog.FileName = DefaultFileName;
-            }
-            if (Title != null)
-            {
-                dialog.Title = Title;
-            }
-            Window owner = GetOwnerWindow();
-            bool? result = owner != null ? dialog.ShowDialog(owner) : dialog.ShowDialog();
-            if (result == true)
-            {
-                File = new FileInfoWrapper(dialog.FileName);
-                return true;
-            }
-            return false;
-        }
-
-        protected override Freezable CreateInstanceCore()
-        {
-            return new SaveFileDialogService();
+            return Show(new SaveFileDialog { DefaultExt = DefaultExt, FileName = DefaultFileName });
         }
     }
 
-    /// <summary>
-    /// IDispatcherService: runs actions on the element's UI thread, at once when called there.
-    /// </summary>
     public class DispatcherService : ServiceBase, IDispatcherService
     {
         public void Invoke(Action action)
         {
-            if (action == null)
-            {
-                throw new ArgumentNullException(nameof(action));
-            }
-            Dispatcher dispatcher = AssociatedObject?.Dispatcher ?? Dispatcher;
-            if (dispatcher.CheckAccess())
-            {
-                action();
-            }
-            else
-            {
-                dispatcher.Invoke(action);
-            }
+            AssociatedObject.Dispatcher.Invoke(action);
+        }
+    }
+
+    // dxmvvm:ViewModelExtensions.ParentViewModel on an element: its DataContext, when
+    // ISupportParentViewModel, gets the value as parent, now and after each DataContext change.
+    public static class ViewModelExtensions
+    {
+        public static readonly DependencyProperty ParentViewModelProperty = DependencyProperty.RegisterAttached("ParentViewModel", typeof(object), typeof(ViewModelExtensions), new PropertyMetadata(null, (d, e) =>
+        {
+            var element = (FrameworkElement)d;
+            element.DataContextChanged -= OnDataContextChanged;
+            element.DataContextChanged += OnDataContextChanged;
+            Apply(element.DataContext, e.NewValue);
+        }));
+
+        public static object GetParentViewModel(DependencyObject obj)
+        {
+            return obj.GetValue(ParentViewModelProperty);
         }
 
-        protected override Freezable CreateInstanceCore()
+        public static void SetParentViewModel(DependencyObject obj, object value)
         {
-            return new DispatcherService();
+            obj.SetValue(ParentViewModelProperty, value);
         }
+
+        private static void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            Apply(e.NewValue, GetParentViewModel((DependencyObject)sender));
+        }
+
+        private static void Apply(object viewModel, object parentViewModel)
+        {
+            if (viewModel is ISupportParentViewModel child && parentViewModel != null && viewModel != parentViewModel)
+            {
+                child.ParentViewModel = parentViewModel;
+            }
+        }
+    }
+
+    // {dxmvvm:ViewModelSource Type={x:Type vm:MainViewModel}}: a view model made by ViewModelSource.Create.
+    public class ViewModelSourceExtension : MarkupExtension
+    {
+        public Type Type { get; set; }
+
+        public override object ProvideValue(IServiceProvider serviceProvider)
+        {
+            return ViewModelSource.Create(Type);
+        }
+    }
+}
+
+namespace DevExpress.Xpf.Core
+{
+    public class DXMessageBoxService : DevExpress.Mvvm.UI.MessageBoxService
+    {
     }
 }

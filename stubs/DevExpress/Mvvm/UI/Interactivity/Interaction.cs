@@ -1,121 +1,58 @@
-// Stand-in for the DevExpress MVVM library: the Interaction.Behaviors attached collection.
-using System.Collections.Generic;
+// Stand-in for the DevExpress MVVM library: behaviors, objects attached to an element through Interaction.Behaviors.
 using System.Collections.Specialized;
-using System.Linq;
 using System.Windows;
 
 namespace DevExpress.Mvvm.UI.Interactivity
 {
-    /// <summary>
-    /// <c>&lt;dxmvvm:Interaction.Behaviors&gt;</c>: each element's behaviors, attached to the element
-    /// as they are added and detached as they are removed.
-    /// </summary>
+    // A Freezable, held in a FreezableCollection that is a property value of the element, so that
+    // bindings on it resolve against the element's DataContext and ElementName scope.
+    public abstract class Behavior : Freezable
+    {
+        internal abstract void Attach(DependencyObject obj);
+
+        protected override Freezable CreateInstanceCore()
+        {
+            return (Freezable)Activator.CreateInstance(GetType());
+        }
+    }
+
+    public abstract class Behavior<T> : Behavior where T : DependencyObject
+    {
+        public T AssociatedObject { get; private set; }
+
+        internal override void Attach(DependencyObject obj)
+        {
+            AssociatedObject = (T)obj;
+            OnAttached();
+        }
+
+        protected virtual void OnAttached()
+        {
+        }
+    }
+
+    // <dxmvvm:Interaction.Behaviors>: each behavior added is attached to the element.
     public static class Interaction
     {
         // Registered under another name than "Behaviors" so that XAML, finding no dependency
         // property of that name, goes through GetBehaviors, which makes the collection on first use.
-        public static readonly DependencyProperty BehaviorsProperty = DependencyProperty.RegisterAttached(
-            "ShadowBehaviors",
-            typeof(BehaviorCollection),
-            typeof(Interaction),
-            new FrameworkPropertyMetadata(null, OnBehaviorsChanged));
+        public static readonly DependencyProperty BehaviorsProperty = DependencyProperty.RegisterAttached("ShadowBehaviors", typeof(FreezableCollection<Behavior>), typeof(Interaction));
 
-        public static BehaviorCollection GetBehaviors(DependencyObject obj)
+        public static FreezableCollection<Behavior> GetBehaviors(DependencyObject obj)
         {
-            var behaviors = (BehaviorCollection)obj.GetValue(BehaviorsProperty);
+            var behaviors = (FreezableCollection<Behavior>)obj.GetValue(BehaviorsProperty);
             if (behaviors == null)
             {
-                behaviors = new BehaviorCollection();
-                obj.SetValue(BehaviorsProperty, behaviors);
+                obj.SetValue(BehaviorsProperty, behaviors = new FreezableCollection<Behavior>());
+                ((INotifyCollectionChanged)behaviors).CollectionChanged += (sender, e) =>
+                {
+                    foreach (Behavior behavior in e.NewItems ?? Array.Empty<Behavior>())
+                    {
+                        behavior.Attach(obj);
+                    }
+                };
             }
             return behaviors;
-        }
-
-        private static void OnBehaviorsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            // A change inside the collection (a behavior's property) is reported with the same
-            // collection as old and new value: nothing to attach then.
-            if (ReferenceEquals(e.OldValue, e.NewValue))
-            {
-                return;
-            }
-            (e.OldValue as BehaviorCollection)?.Detach();
-            (e.NewValue as BehaviorCollection)?.Attach(d);
-        }
-    }
-
-    /// <summary>
-    /// The behaviors of one element. Each behavior in it is attached to the element while the
-    /// collection is; one added later is attached at once, one removed is detached.
-    /// </summary>
-    public sealed class BehaviorCollection : FreezableCollection<Behavior>
-    {
-        private readonly List<Behavior> attached = new List<Behavior>();
-        private DependencyObject associatedObject;
-
-        public BehaviorCollection()
-        {
-            ((INotifyCollectionChanged)this).CollectionChanged += OnCollectionChanged;
-        }
-
-        public DependencyObject AssociatedObject
-        {
-            get { return associatedObject; }
-        }
-
-        internal void Attach(DependencyObject obj)
-        {
-            if (ReferenceEquals(obj, associatedObject))
-            {
-                return;
-            }
-            Detach();
-            associatedObject = obj;
-            Synchronize();
-        }
-
-        internal void Detach()
-        {
-            foreach (Behavior behavior in attached)
-            {
-                behavior.Detach();
-            }
-            attached.Clear();
-            associatedObject = null;
-        }
-
-        protected override Freezable CreateInstanceCore()
-        {
-            return new BehaviorCollection();
-        }
-
-        private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
-        {
-            if (associatedObject != null)
-            {
-                Synchronize();
-            }
-        }
-
-        /// <summary>
-        /// Detaches the behaviors no longer in the collection (a Clear does not list them) and
-        /// attaches the new ones.
-        /// </summary>
-        private void Synchronize()
-        {
-            foreach (Behavior behavior in attached.Where(b => !Contains(b)).ToList())
-            {
-                behavior.Detach();
-                attached.Remove(behavior);
-            }
-            foreach (Behavior behavior in this)
-            {
-                if (!attached.Contains(behavior))
-                {
-                    behavior.Attach(associatedObject);
-                    attached.Add(behavior);
-                }
-            }
         }
     }
 }

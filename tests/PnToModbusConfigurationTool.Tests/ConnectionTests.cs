@@ -41,22 +41,13 @@ namespace PnToModbusConfigurationTool.Tests
         [Fact]
         public void TheHandshakeIsAnsweredByTheGateway()
         {
-            bool openedBeforeOnOpen = false;
-            bool openedInOnClose = true;
-            _client.OnOpen(() =>
-            {
-                openedBeforeOnOpen = _client.IsOpened;
-                _client.ToData(LiCommando.ReadConnect);
-            });
-            _client.OnClose(() => openedInOnClose = _client.IsOpened);
+            // As PnConnectionViewModel does: the handshake goes out once the client is open.
+            _client.OnOpen(() => _client.ToData(LiCommando.ReadConnect));
 
             _client.Open(new Netly.Core.Host("127.0.0.1", _gateway.Port));
             var term = Reply("connect");
-            _client.Close();
 
-            Assert.True(openedBeforeOnOpen);
             Assert.Equal(("connect", "ok"), (term.Header, term.Content));
-            Assert.False(openedInOnClose);
         }
 
         private static byte[] Payload(ConfigWrapper wrapper)

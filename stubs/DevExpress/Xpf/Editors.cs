@@ -80,6 +80,15 @@ namespace DevExpress.Xpf.Editors
             Content = new DockPanel { Children = { button, popup, text } };
             button.Click += (sender, e) =>
             {
+                // As the grid's in-cell editors do, opening one makes its row the selected row.
+                for (DependencyObject d = this; d != null; d = VisualTreeHelper.GetParent(d))
+                {
+                    if (d is DataGrid grid)
+                    {
+                        grid.SelectedItem = DataContext;
+                        break;
+                    }
+                }
                 var args = new OpenPopupEventArgs();
                 PopupOpening?.Invoke(this, args);
                 if (!args.Cancel)

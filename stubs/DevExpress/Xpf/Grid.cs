@@ -279,11 +279,9 @@ namespace DevExpress.Xpf.Grid
                 menu.Items.Remove(item);
             }
             menuItems.Clear();
-            DataGridCell cell = null;
             DataGridRow row = null;
             for (var d = e.OriginalSource as DependencyObject; d != null && row == null; d = d is Visual ? VisualTreeHelper.GetParent(d) : LogicalTreeHelper.GetParent(d))
             {
-                cell ??= d as DataGridCell;
                 row = d as DataGridRow;
             }
             if (view != null && row != null)

@@ -9,11 +9,6 @@ namespace PnToModbusConfigurationTool.Tests
         private const string Gsdml = @"<?xml version=""1.0""?>
 <ISO15745Profile xmlns=""http://www.profibus.com/GSDML/2003/11/DeviceProfile"">
   <ProfileBody><ApplicationProcess><ModuleList>
-    <ModuleItem ID=""M1"" ModuleIdentNumber=""0x00000105"">
-      <VirtualSubmoduleList><VirtualSubmoduleItem ID=""S1"" SubmoduleIdentNumber=""0x0104"">
-        <IOData><Input><DataItem DataType=""Unsigned32"" TextId=""DataItem_CH1_status_dword_inputdata_0_Name""/></Input></IOData>
-      </VirtualSubmoduleItem></VirtualSubmoduleList>
-    </ModuleItem>
     <ModuleItem ID=""M2"" ModuleIdentNumber=""0x00000201"">
       <VirtualSubmoduleList><VirtualSubmoduleItem ID=""S2"" SubmoduleIdentNumber=""0x0001"">
         <IOData>
@@ -40,10 +35,9 @@ namespace PnToModbusConfigurationTool.Tests
             Assert.Same(page, mainVM.PageOneViewModel);
             var input = mainVM.PnVendorInfo.Input;
             Assert.Equal(2, input.Count);
-            Assert.Single(input, m => m.ModuleID == 0x0105 && m.SubModuleID == 0x0104 && m.ByteLen == 4);
             // Unsigned8 + Integer16 + Float32 + Float64 + OctetString of 6.
-            Assert.Equal(1 + 2 + 4 + 8 + 6, input[1].ByteLen);
-            Assert.Equal("DataItem_IN8_a", input[1].Name);
+            Assert.Equal(("DataItem_IN8_a", 1 + 2 + 4 + 8 + 6), (input[0].Name, input[0].ByteLen));
+            Assert.Same(PNModule.FixedModule, input[1]);
             var output = Assert.Single(mainVM.PnVendorInfo.Output);
             Assert.Equal((0x0201u, 0x0001u, 10), (output.ModuleID, output.SubModuleID, output.ByteLen));
         }

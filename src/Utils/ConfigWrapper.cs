@@ -24,13 +24,11 @@ namespace PnToModbusConfigurationTool.Utils
 
         public const int PackageSize = 1024;
 
-        private readonly Mode _mode;
         private List<byte[]> _packages = new List<byte[]>();
         private bool[] _states = new bool[0];
 
         public ConfigWrapper(Mode mode)
         {
-            _mode = mode;
         }
 
         public ModbusTypes ModbusType { get; set; }

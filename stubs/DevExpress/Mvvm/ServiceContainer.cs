@@ -5,7 +5,6 @@ namespace DevExpress.Mvvm
     public enum ServiceSearchMode
     {
         PreferLocal,
-        LocalOnly,
         PreferParents,
         ByInterface
     }
@@ -28,7 +27,7 @@ namespace DevExpress.Mvvm
     }
 
     // The services of one view model: the first one registered that is a T, searched here and in
-    // the container of the owner's parent view model (PreferParents there first; LocalOnly only here).
+    // the container of the owner's parent view model (PreferParents there first).
     public class ServiceContainer : IServiceContainer
     {
         private readonly object owner;
@@ -58,10 +57,6 @@ namespace DevExpress.Mvvm
                 local = services.OfType<T>().FirstOrDefault();
             }
             T Parent() => ((owner as ISupportParentViewModel)?.ParentViewModel as ISupportServices)?.ServiceContainer.GetService<T>(searchMode);
-            if (searchMode == ServiceSearchMode.LocalOnly)
-            {
-                return local;
-            }
             return searchMode == ServiceSearchMode.PreferParents ? Parent() ?? local : local ?? Parent();
         }
     }

@@ -283,12 +283,14 @@ namespace PnToModbusConfigurationTool.ViewModels
         public void ResetIPAddress()
         {
             MainVM.TargetEndPoint.IPAddress = "";
+            IP = "";
         }
 
         [Command]
         public void ResetPort()
         {
             MainVM.TargetEndPoint.Port = null;
+            PortText = null;
         }
 
         [Command]

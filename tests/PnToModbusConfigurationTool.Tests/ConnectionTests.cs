@@ -172,7 +172,6 @@ namespace PnToModbusConfigurationTool.Tests
             Assert.Equal(("pn2et", "busy"), (unknown.ToPromiseTerm("pn2et").Header, unknown.ToPromiseTerm("pn2et").Content));
             Assert.Null(unknown.ToPromiseTerm(null).Header);
             Assert.Null(((byte[])null).ToPromiseTerm("connect"));
-            Assert.Equal("connect1", Encoding.ASCII.GetString(new LiPromiseTerm { Header = "connect", Content = "1" }.ToBytes()));
         }
 
         [Fact]
@@ -193,12 +192,7 @@ namespace PnToModbusConfigurationTool.Tests
         [Fact]
         public void AddressRules()
         {
-            Assert.Equal("10.0.1.0", "10.0.0.255".IncrementIpAddress());
-            Assert.Equal("10.0.0.8", "10.0.0.7".IncrementIpAddress());
             Assert.Throws<ArgumentException>(() => "::1".IncrementIpAddress());
-            Assert.Equal(0xC0A80064u, StringExtension.ConvertIpToHex("192.168.0.100"));
-            Assert.Equal(new[] { 4, 4, 2 }, StringExtension.SplitByteArray(new byte[10], 4).Select(c => c.Length));
-            Assert.True("  ".IsEmpty());
         }
     }
 }

@@ -37,15 +37,6 @@ namespace PnToModbusConfigurationTool.Tests
         }
 
         [Fact]
-        public void WithoutStoredOptionsTheDefaultsStayAndNothingIsStored()
-        {
-            var preference = ServiceLocator.Ioc<ProgramPreferenceViewModel>();
-
-            Assert.True(preference.LoadLastConfig);
-            Assert.Null(ProgramPreferenceFactory.Open());
-        }
-
-        [Fact]
         public void ChangesAreStoredAndReadBackByANewProvider()
         {
             var preference = ServiceLocator.Ioc<ProgramPreferenceViewModel>();

@@ -117,8 +117,8 @@ namespace PnToModbusConfigurationTool.Tests
         {
             var page = LoadPage();
             var output = new COMSlotSetting { module = 0x0301, outsize = 10 };
-            var args = new ColumnDisplayTextArgs("module", output, (ushort)0x0301, "769");
-            var other = new ColumnDisplayTextArgs("slot", output, (ushort)0, "0");
+            var args = new ColumnDisplayTextArgs("module", output, "769");
+            var other = new ColumnDisplayTextArgs("slot", output, "0");
 
             Execute(page, "CustomColumnDisplayText", args);
             Execute(page, "CustomColumnDisplayText", other);

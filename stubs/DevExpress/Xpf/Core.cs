@@ -1,5 +1,4 @@
 // Stand-in for the DevExpress WPF controls: themes as plain settings, tab control, button and startup splash.
-using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
@@ -28,33 +27,19 @@ namespace DevExpress.Xpf.Core
     {
     }
 
-    public class TabControlSelectionChangingEventArgs : CancelEventArgs
+    public class TabControlSelectionChangingEventArgs : EventArgs
     {
     }
 
-    // SelectionChanging comes before the change; Cancel puts the old tab back and reports nothing.
+    // SelectionChanging is raised once per change, before the change is reported.
     public class DXTabControl : TabControl
     {
-        private bool restoring;
-
         public event EventHandler<TabControlSelectionChangingEventArgs> SelectionChanging;
 
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
         {
-            if (restoring)
-            {
-                return;
-            }
-            var args = new TabControlSelectionChangingEventArgs();
-            SelectionChanging?.Invoke(this, args);
-            if (!args.Cancel)
-            {
-                base.OnSelectionChanged(e);
-                return;
-            }
-            restoring = true;
-            SelectedItem = e.RemovedItems.Count > 0 ? e.RemovedItems[0] : null;
-            restoring = false;
+            SelectionChanging?.Invoke(this, new TabControlSelectionChangingEventArgs());
+            base.OnSelectionChanged(e);
         }
     }
 

@@ -14,19 +14,16 @@ namespace DevExpress.Mvvm.Xpf
 {
     public class ColumnDisplayTextArgs
     {
-        public ColumnDisplayTextArgs(string fieldName, object item, object value, string displayText)
+        public ColumnDisplayTextArgs(string fieldName, object item, string displayText)
         {
             FieldName = fieldName;
             Item = item;
-            Value = value;
             DisplayText = displayText;
         }
 
         public string FieldName { get; }
 
         public object Item { get; }
-
-        public object Value { get; }
 
         public string DisplayText { get; set; }
     }
@@ -37,10 +34,6 @@ namespace DevExpress.Xpf.Grid
     public class CustomColumnDisplayTextEventArgs : EventArgs
     {
         public GridColumn Column { get; init; }
-
-        public object Row { get; init; }
-
-        public string DisplayText { get; set; }
     }
 
     public class ShowingEditorEventArgs : CancelEventArgs
@@ -236,7 +229,7 @@ namespace DevExpress.Xpf.Grid
             }
         }
 
-        // The cell text: the field's value, then CustomColumnDisplayText, then CustomColumnDisplayTextCommand.
+        // The cell text: the field's value, after CustomColumnDisplayText, as CustomColumnDisplayTextCommand leaves it.
         internal string GetDisplayText(GridColumn column, object row)
         {
             if (row == null || row == BindingOperations.DisconnectedSource || row == CollectionView.NewItemPlaceholder)
@@ -244,9 +237,8 @@ namespace DevExpress.Xpf.Grid
                 return "";
             }
             var value = TypeDescriptor.GetProperties(row).Find(column.FieldName, false)?.GetValue(row);
-            var e = new CustomColumnDisplayTextEventArgs { Column = column, Row = row, DisplayText = Convert.ToString(value) };
-            CustomColumnDisplayText?.Invoke(this, e);
-            var args = new ColumnDisplayTextArgs(column.FieldName, row, value, e.DisplayText);
+            CustomColumnDisplayText?.Invoke(this, new CustomColumnDisplayTextEventArgs { Column = column });
+            var args = new ColumnDisplayTextArgs(column.FieldName, row, Convert.ToString(value));
             var command = CustomColumnDisplayTextCommand;
             if (command != null && command.CanExecute(args))
             {

@@ -1,5 +1,4 @@
 // Stand-in for the DevExpress MVVM library: the commands that ViewModelSource's subclasses expose for their methods.
-using System.ComponentModel;
 using System.Globalization;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -48,8 +47,7 @@ namespace DevExpress.Mvvm.POCO
         }
 
         // Null gives null (a value type's default), an instance of the type or of a Nullable's
-        // underlying type is taken as it is, a string goes through the type's TypeConverter, other
-        // values through Convert.ChangeType.
+        // underlying type is taken as it is, other values go through Convert.ChangeType.
         private static bool TryGetArguments(MethodInfo target, object parameter, out object[] arguments)
         {
             ParameterInfo[] parameters = target.GetParameters();
@@ -64,7 +62,6 @@ namespace DevExpress.Mvvm.POCO
             {
                 arguments[0] = parameter == null ? (underlying == type && type.IsValueType ? Activator.CreateInstance(type) : null)
                     : underlying.IsInstanceOfType(parameter) ? parameter
-                    : parameter is string text ? TypeDescriptor.GetConverter(type).ConvertFromInvariantString(text)
                     : Convert.ChangeType(parameter, underlying, CultureInfo.InvariantCulture);
                 return true;
             }

@@ -1,6 +1,7 @@
 // Stand-in for the DevExpress MVVM library: the view services (message box, file dialogs, dispatcher) on WPF, and the view helpers.
 using System.Windows;
 using System.Windows.Markup;
+using DevExpress.Mvvm;
 using DevExpress.Mvvm.POCO;
 using DevExpress.Mvvm.UI.Interactivity;
 using Microsoft.Win32;
@@ -20,21 +21,6 @@ namespace DevExpress.Mvvm.UI
         private void Register(object dataContext)
         {
             (dataContext as ISupportServices)?.ServiceContainer.RegisterService(this);
-        }
-    }
-
-    public class MessageBoxService : ServiceBase, IMessageBoxService
-    {
-        public MessageResult Show(string messageBoxText, string caption, MessageButton button, MessageIcon icon, MessageResult defaultResult)
-        {
-            return Dispatcher.Invoke(() =>
-            {
-                Window owner = Window.GetWindow(AssociatedObject);
-                var buttons = (MessageBoxButton)button;
-                var image = (MessageBoxImage)icon;
-                var result = (MessageBoxResult)defaultResult;
-                return (MessageResult)(owner != null ? MessageBox.Show(owner, messageBoxText, caption, buttons, image, result) : MessageBox.Show(messageBoxText, caption, buttons, image, result));
-            });
         }
     }
 
@@ -135,7 +121,18 @@ namespace DevExpress.Mvvm.UI
 
 namespace DevExpress.Xpf.Core
 {
-    public class DXMessageBoxService : DevExpress.Mvvm.UI.MessageBoxService
+    public class DXMessageBoxService : DevExpress.Mvvm.UI.ServiceBase, IMessageBoxService
     {
+        public MessageResult Show(string messageBoxText, string caption, MessageButton button, MessageIcon icon, MessageResult defaultResult)
+        {
+            return Dispatcher.Invoke(() =>
+            {
+                Window owner = Window.GetWindow(AssociatedObject);
+                var buttons = (MessageBoxButton)button;
+                var image = (MessageBoxImage)icon;
+                var result = (MessageBoxResult)defaultResult;
+                return (MessageResult)(owner != null ? MessageBox.Show(owner, messageBoxText, caption, buttons, image, result) : MessageBox.Show(messageBoxText, caption, buttons, image, result));
+            });
+        }
     }
 }

@@ -7,25 +7,19 @@ namespace DevExpress.Mvvm
     public enum MessageButton
     {
         OK = 0,
-        OKCancel = 1,
-        YesNoCancel = 3,
         YesNo = 4
     }
 
     public enum MessageIcon
     {
         None = 0,
-        Error = 16,
-        Question = 32,
-        Warning = 48,
-        Information = 64
+        Question = 32
     }
 
     public enum MessageResult
     {
         None = 0,
         OK = 1,
-        Cancel = 2,
         Yes = 6,
         No = 7
     }

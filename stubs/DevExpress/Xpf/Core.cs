@@ -52,16 +52,16 @@ namespace DevExpress.Xpf.Core
 
         private SplashScreenManager(DXSplashScreenViewModel viewModel, bool topmost)
         {
-            this.viewModel = viewModel ?? new DXSplashScreenViewModel();
+            this.viewModel = viewModel;
             this.topmost = topmost;
         }
 
-        public static SplashScreenManager CreateThemed(DXSplashScreenViewModel viewModel = null, bool topmost = true)
+        public static SplashScreenManager CreateThemed(DXSplashScreenViewModel viewModel, bool topmost)
         {
             return new SplashScreenManager(viewModel, topmost);
         }
 
-        public void ShowOnStartup(bool autoClose = true)
+        public void ShowOnStartup(bool autoClose)
         {
             var panel = new StackPanel { Margin = new Thickness(24), MinWidth = 320 };
             var logo = new Image { MaxHeight = 64, HorizontalAlignment = HorizontalAlignment.Left };

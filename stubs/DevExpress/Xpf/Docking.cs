@@ -34,30 +34,23 @@ namespace DevExpress.Xpf.Docking
         }
     }
 
-    // Children in a row (or a column); in a row a LayoutPanel takes its ItemWidth, others a star share.
+    // Children in a row (the views use Orientation="Horizontal" only); a LayoutPanel takes its
+    // ItemWidth, others a star share.
     public class LayoutGroup : System.Windows.Controls.Grid
     {
         public Orientation Orientation { get; set; }
 
         protected override Size MeasureOverride(Size constraint)
         {
-            bool row = Orientation == Orientation.Horizontal;
             ColumnDefinitions.Clear();
-            RowDefinitions.Clear();
             foreach (UIElement child in Children)
             {
-                var length = child.Visibility == Visibility.Collapsed ? new GridLength(0)
-                    : row && child is LayoutPanel panel ? panel.ItemWidth : new GridLength(1, GridUnitType.Star);
-                if (row)
+                SetColumn(child, ColumnDefinitions.Count);
+                ColumnDefinitions.Add(new ColumnDefinition
                 {
-                    SetColumn(child, ColumnDefinitions.Count);
-                    ColumnDefinitions.Add(new ColumnDefinition { Width = length });
-                }
-                else
-                {
-                    SetRow(child, RowDefinitions.Count);
-                    RowDefinitions.Add(new RowDefinition { Height = length });
-                }
+                    Width = child.Visibility == Visibility.Collapsed ? new GridLength(0)
+                        : child is LayoutPanel panel ? panel.ItemWidth : new GridLength(1, GridUnitType.Star)
+                });
             }
             return base.MeasureOverride(constraint);
         }
@@ -76,7 +69,7 @@ namespace DevExpress.Xpf.Docking
 
         public object Caption { get => Header; set => Header = value; }
 
-        public bool ShowCloseButton { get; set; } = true;
+        public bool ShowCloseButton { get; set; }
 
         public GridLength ItemWidth
         {

@@ -12,22 +12,16 @@ namespace DevExpress.Mvvm.POCO
             return (T)Create(typeof(T));
         }
 
-        // Calls the constructor that the expression calls (protected ones included): () => new MyViewModel(arg).
+        // () => new MyViewModel(): the class that the expression names, through its parameterless
+        // constructor (protected ones included).
         public static T Create<T>(Expression<Func<T>> constructorExpression) where T : class
         {
-            var body = (NewExpression)constructorExpression.Body;
-            object[] arguments = body.Arguments.Select(a => Expression.Lambda<Func<object>>(Expression.Convert(a, typeof(object))).Compile()()).ToArray();
-            return (T)New(body.Type, body.Constructor.GetParameters().Select(p => p.ParameterType).ToArray(), arguments);
+            return (T)Create(constructorExpression.Body.Type);
         }
 
         public static object Create(Type type)
         {
-            return New(type, Type.EmptyTypes, null);
-        }
-
-        private static object New(Type type, Type[] parameterTypes, object[] arguments)
-        {
-            return POCOTypeBuilder.Get(type).GetConstructor(parameterTypes).Invoke(BindingFlags.DoNotWrapExceptions, null, arguments, null);
+            return POCOTypeBuilder.Get(type).GetConstructor(Type.EmptyTypes).Invoke(BindingFlags.DoNotWrapExceptions, null, null, null);
         }
     }
 

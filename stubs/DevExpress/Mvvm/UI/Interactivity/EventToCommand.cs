@@ -13,7 +13,7 @@ namespace DevExpress.Mvvm.UI.Interactivity
     {
         public static readonly DependencyProperty CommandProperty = DependencyProperty.Register(nameof(Command), typeof(ICommand), typeof(EventToCommand));
 
-        public string EventName { get; set; } = "Loaded";
+        public string EventName { get; set; }
 
         public ICommand Command
         {

@@ -134,7 +134,12 @@ namespace PnToModbusConfigurationTool.ViewModels {
             // Runs on a thread-pool thread, so reading the autosave file does not block the view.
             Task.Run(() => {
                 if (ServiceLocator.Ioc<ProgramPreferenceViewModel>().LoadLastConfig) {
-                    LoadAutoConfigurations();
+                    // An unreadable autosave is logged and skipped, so a page still opens.
+                    try {
+                        LoadAutoConfigurations();
+                    } catch (Exception e) {
+                        NLog.LogManager.GetCurrentClassLogger().Error(e, "Loading autosave.json failed.");
+                    }
                 }
                 // The tab is chosen after loading, so a restored ModbusType decides which page
                 // opens.
@@ -176,12 +181,13 @@ namespace PnToModbusConfigurationTool.ViewModels {
         }
         public void SwitchFreePortView() {
             Tab2Header = "自由口";
+            // Assigned first, so OnModbusTypeChanged resets the fixed row of the 自由口 list.
+            COMSlotSettings = RelationMappingDictionary[Models.Enums.ModbusTypes.自由口];
             ModbusType = Models.Enums.ModbusTypes.自由口;
             if (PageTwoFreePortViewModel == null) {
                 PageTwoFreePortViewModel = ModbusParameterSettingViewModel.Create(this);
             }
             Tab2Content = PageTwoFreePortViewModel;
-            COMSlotSettings = RelationMappingDictionary[ModbusType];
         }
 
         public void OnViewClosed() {
@@ -512,7 +518,7 @@ namespace PnToModbusConfigurationTool.ViewModels {
             string jsonString = System.IO.File.ReadAllText(fullPath);
             var loadObject = JsonSerializer.Deserialize<UserConfigurationSave>(jsonString);
             ModbusParametersSettingGroup = new ObservableCollection<ModbusParameterSettingLayout>(loadObject.ModbusParameterSettings);
-            COMSlotSettings = CopyCOMSlotSettingCollectionAndPatch(loadObject.COMSlotSettings);
+            COMSlotSettings = RelationMappingDictionary[ModbusType] = CopyCOMSlotSettingCollectionAndPatch(loadObject.COMSlotSettings);
             PnVendorInfo = loadObject.PnVendorInfo;
             if (PnVendorInfo != null) {
                 _ = PnVendorInfo.Input;

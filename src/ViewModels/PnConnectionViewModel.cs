@@ -170,12 +170,12 @@ namespace PnToModbusConfigurationTool.ViewModels
                 // A non-null _wrapper means a transfer is running. The continuation clears it,
                 // which allows the next Send.
                 if (_wrapper != null) return;
+                this._wrapper = new ConfigWrapper(ConfigWrapper.Mode.OnePackage);
 
                 // Runs off the UI thread because every package blocks until the device replies.
                 Task.Run(() =>
                 {
                     bool finished = false;
-                    this._wrapper = new ConfigWrapper(ConfigWrapper.Mode.OnePackage);
                     this._wrapper.ModbusType = MainVM.ModbusType;
                     if (MainVM.ModbusType == ModbusTypes.ModbusRS485)
                     {
@@ -236,13 +236,13 @@ namespace PnToModbusConfigurationTool.ViewModels
                         {
                             UdpOutputs.Send($"配置已下发，数据长度：{data.Length}。", false);
                         }
-                        // Only an "ok" reply in OnUdpData signals this event. A "fail" reply or
-                        // any other reply leaves the wait blocked.
+                        // An "ok" or "fail" reply in OnUdpData, or a Disconnect, signals this
+                        // event. Any other reply leaves the wait blocked.
                         _responseReceived.WaitOne();
 
                         // Stops and reports failure when the wrapper does not mark the current
-                        // package as confirmed.
-                        if (_wrapper.GetCurrentState() == false)
+                        // package as confirmed, or is gone after a Disconnect.
+                        if (_wrapper == null || _wrapper.GetCurrentState() == false)
                         {
                             finished = false;
                             break;
@@ -266,6 +266,10 @@ namespace PnToModbusConfigurationTool.ViewModels
                 {
                     // Runs whether the task finished or faulted, so a failed transfer does not
                     // block later sends.
+                    if (t.IsFaulted)
+                    {
+                        UdpOutputs.Send("传输失败：" + t.Exception.GetBaseException().Message, true);
+                    }
                     if (_wrapper != null)
                     {
                         _wrapper.Dispose();
@@ -387,13 +391,12 @@ namespace PnToModbusConfigurationTool.ViewModels
         }
 
         /// <summary>
-        /// Writes nothing when the client is already gone or no longer open, for example after
-        /// ResetConnection.
+        /// Writes nothing when the client is already gone, for example when ResetConnection closes
+        /// it.
         /// </summary>
         private void OnUdpClose()
         {
             if (_activedClient == null) return;
-            if (!_activedClient.IsOpened) return;
 
             if (IsDeviceConnected != null && IsDeviceConnected == true)
             {
@@ -459,12 +462,17 @@ namespace PnToModbusConfigurationTool.ViewModels
                             }
                             // Reports progress as a 1-based count, for example "2/5" after the
                             // second package.
-                            UdpOutputs.Send($"<< 已发送 {_wrapper.CurrentIndex + 1}/{_wrapper.TotalCount}", true);
+                            if (_wrapper != null)
+                            {
+                                UdpOutputs.Send($"<< 已发送 {_wrapper.CurrentIndex + 1}/{_wrapper.TotalCount}", true);
+                            }
                             _responseReceived.Set();
                         }
                         else if (pts.Content == "fail")
                         {
                             UdpOutputs.Send($"<< 配置下发【失败】。", true);
+                            // The package stays unconfirmed, so the waiting transfer stops.
+                            _responseReceived.Set();
                         }
                         else
                         {
@@ -480,8 +488,9 @@ namespace PnToModbusConfigurationTool.ViewModels
             _logger.Error("Error occured: " + exception.Message);
             UdpOutputs.Send("异常： " + exception.Message, true);
 
-            // Drops the client and returns to the disconnected state, so Connect can build a new
-            // client.
+            // Closes and drops the client and returns to the disconnected state, so Connect can
+            // build a new client.
+            _activedClient?.Close();
             _activedClient = null;
             IsDeviceConnected = false;
             AllowConnectAction = true;
@@ -496,8 +505,10 @@ namespace PnToModbusConfigurationTool.ViewModels
         {
             if (_activedClient != null)
             {
-                _activedClient.Close();
+                // Cleared before closing, so the close callback sees the client gone.
+                var client = _activedClient;
                 _activedClient = null;
+                client.Close();
             }
             AllowConnectAction = true;
             IsDeviceConnected = false;
@@ -642,9 +653,14 @@ namespace PnToModbusConfigurationTool.ViewModels
             {
                 _wrapper.Dispose();
                 _wrapper = null;
+                // Releases a transfer waiting for a reply; it finds no wrapper and stops.
+                _responseReceived.Set();
             }
-            // Clears any signal that has not been consumed, ready for the next transfer.
-            _responseReceived.Reset();
+            else
+            {
+                // Clears any signal that has not been consumed, ready for the next transfer.
+                _responseReceived.Reset();
+            }
             NextCommandTextBaseOnDeviceStatus = "连接";
         }
 

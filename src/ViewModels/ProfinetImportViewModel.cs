@@ -42,15 +42,14 @@ namespace PnToModbusConfigurationTool.ViewModels
         }
 
         /// <summary>
-        /// The file is read outside the try, so read errors go to the caller. Only parse errors
-        /// show a message. UserSelectedFile changes only after a successful parse.
+        /// Read and parse errors show a message. UserSelectedFile changes only after a successful
+        /// parse.
         /// </summary>
         internal bool Import(string fullFilePath)
         {
-            var orgData = System.IO.File.ReadAllText(fullFilePath);
-
             try
             {
+                var orgData = System.IO.File.ReadAllText(fullFilePath);
                 MainVM.PnVendorInfo = Converter.From(orgData);
                 MainVM.PatchFixedPNModule(MainVM.PnVendorInfo.Input);
                 UserSelectedFile = fullFilePath;

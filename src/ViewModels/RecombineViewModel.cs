@@ -281,6 +281,7 @@ namespace PnToModbusConfigurationTool.ViewModels
                 if (MainVM.COMSlotSettings.Count + 1 > 100)
                 {
                     MessageBoxService.ShowMessage("最多只能添加100个。");
+                    UpdateListCount();
                     return;
                 }
                 // Pasted rows are new objects, separate from the copied ones.
@@ -303,7 +304,8 @@ namespace PnToModbusConfigurationTool.ViewModels
                     slot = cSlot.slot,
                     start_address = cSlot.start_address,
                     submodule = cSlot.submodule,
-                    subslot = cSlot.subslot
+                    subslot = cSlot.subslot,
+                    ModbusTcpIndex = cSlot.ModbusTcpIndex
 
                 });
             }
@@ -396,8 +398,8 @@ namespace PnToModbusConfigurationTool.ViewModels
         {
             Slot = null;
             Subslot = null;
-            // With an empty module list, SelectedModule keeps its current value.
-            if (ImportedModules.Count > 0)
+            // With an empty or missing module list, SelectedModule keeps its current value.
+            if (ImportedModules?.Count > 0)
             {
                 SelectedModule = ImportedModules[0];
             }
@@ -465,6 +467,7 @@ namespace PnToModbusConfigurationTool.ViewModels
             {
                 case 0:
                     EditingSlotTypeIndex = 0;
+                    EditingModuleItem = null;
                     EditingModuleList = new();
                     foreach (var item in MainVM.PnVendorInfo.Input)
                     {

@@ -53,8 +53,9 @@ namespace PnToModbusConfigurationTool.Tests
             File.WriteAllText("broken.xml", "not a GSDML file");
 
             Assert.False(page.Import("broken.xml"));
+            Assert.False(page.Import("missing.xml"));
 
-            Assert.Equal(new[] { "读取文件格式错误。" }, messageBox.Messages);
+            Assert.Equal(new[] { "读取文件格式错误。", "读取文件格式错误。" }, messageBox.Messages);
             Assert.Equal("device.xml", page.UserSelectedFile);
             Assert.Equal(2, mainVM.PnVendorInfo.Input.Count);
         }

@@ -56,6 +56,10 @@ namespace PnToModbusConfigurationTool.Tests
 
             var tcp = Assert.Single(_mainVM.COMSlotSettings);
             Assert.Equal(((ushort)0, (ushort)10, (ushort)0x0301, (ushort)7, (ushort)7), (tcp.insize, tcp.outsize, tcp.module, tcp.comPort, tcp.ModbusTcpIndex));
+            page.SelectedItems.Add(tcp);
+            Execute(page, "Copy");
+            Execute(page, "Paste");
+            Assert.Equal((ushort)7, _mainVM.COMSlotSettings[1].ModbusTcpIndex);
         }
 
         [Fact]
@@ -131,6 +135,9 @@ namespace PnToModbusConfigurationTool.Tests
             page.EditingSlotTypeIndex = 1;
             Execute(page, "EditingParameterTypeChanged");
             Assert.Equal("OUT10", Assert.Single(page.EditingModuleList).Name);
+            Assert.Same(page.EditingModuleList[0], page.EditingModuleItem);
+            page.EditingSlotTypeIndex = 0;
+            Execute(page, "EditingParameterTypeChanged");
             Assert.Same(page.EditingModuleList[0], page.EditingModuleItem);
         }
 

@@ -107,6 +107,12 @@ namespace PnToModbusConfigurationTool.Tests
             Assert.Equal(string.Empty, import.UserSelectedFile);
             Assert.Null(recombine.Slot);
             Assert.False(recombine.IsUIEnabled);
+
+            // The mapping page shown before anything was imported.
+            var unimported = CreateMainViewModel(_messageBox);
+            Execute(unimported, "SwitchModbusRS485View");
+            CreatePage<RecombineViewModel>(unimported);
+            unimported.NewConfig();
         }
 
         [Fact]

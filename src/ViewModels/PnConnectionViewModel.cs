@@ -11,8 +11,7 @@ using PnToModbusConfigurationTool.Utils;
 using System.Collections.ObjectModel;
 using System.ComponentModel.DataAnnotations;
 using System.Windows.Threading;
-using xt = System.Text.Json;
-using v = Netly;
+using System.Text.Json;
 
 namespace PnToModbusConfigurationTool.ViewModels
 {
@@ -311,7 +310,7 @@ namespace PnToModbusConfigurationTool.ViewModels
             MainVM.TargetEndPoint.Port = SelectedConnection.Port;
         }
 
-        private v.UdpClient? _activedClient;
+        private Netly.UdpClient? _activedClient;
         private Logger _logger;
         private ConfigWrapper? _wrapper;
         /// <summary>
@@ -578,7 +577,7 @@ namespace PnToModbusConfigurationTool.ViewModels
                 }
                 else
                 {
-                    ConnectionHistories = xt.JsonSerializer.Deserialize<ConnectionHistory>(data, new xt.JsonSerializerOptions { AllowTrailingCommas = true });
+                    ConnectionHistories = JsonSerializer.Deserialize<ConnectionHistory>(data, new JsonSerializerOptions { AllowTrailingCommas = true });
                 }
             }
 
@@ -599,7 +598,7 @@ namespace PnToModbusConfigurationTool.ViewModels
         private void SaveConnectionToMRUList()
         {
             ConnectionHistories.Add(MainVM.TargetEndPoint);
-            var data = xt.JsonSerializer.Serialize(ConnectionHistories, new xt.JsonSerializerOptions() { WriteIndented = true, AllowTrailingCommas = true });
+            var data = JsonSerializer.Serialize(ConnectionHistories, new JsonSerializerOptions() { WriteIndented = true, AllowTrailingCommas = true });
             File.WriteAllText("ConnMRU.list", data);
         }
 
@@ -635,7 +634,7 @@ namespace PnToModbusConfigurationTool.ViewModels
             {
                 if (_activedClient != null) return;
 
-                _activedClient = new v::UdpClient();
+                _activedClient = new Netly.UdpClient();
                 _activedClient.OnOpen(OnUdpOpen);
                 _activedClient.OnClose(OnUdpClose);
                 _activedClient.OnError(OnUdpError);

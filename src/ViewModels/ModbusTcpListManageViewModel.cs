@@ -3,6 +3,7 @@ using DevExpress.Mvvm.DataAnnotations;
 using DevExpress.Mvvm.POCO;
 using DevExpress.Xpf.Grid;
 using PnToModbusConfigurationTool.Models.Observable;
+using PnToModbusConfigurationTool.Models.POCO;
 using PnToModbusConfigurationTool.Utils;
 using System.Collections.ObjectModel;
 
@@ -52,7 +53,7 @@ namespace PnToModbusConfigurationTool.ViewModels
         {
             // The list holds at most 50 entries, the same number of slots that
             // PnConnectionViewModel.Send pads the list to.
-            if (MainVM.ModbusTcpList.Count >= 50)
+            if (MainVM.ModbusTcpList.Count >= DeviceInfo.ModbusTcpCount)
             {
                 MessageBoxService.ShowMessage("最多只能添加50个。");
                 return;

@@ -191,7 +191,7 @@ namespace PnToModbusConfigurationTool.ViewModels
                         {
                             // The real entries come first, then empty entries to fill up to 50.
                             // This writes MasterSlave into the entries of MainVM's own list.
-                            for (int i = 0; i < 50; i++)
+                            for (int i = 0; i < DeviceInfo.ModbusTcpCount; i++)
                             {
                                 if (MainVM.ModbusTcpList != null && MainVM.ModbusTcpList.Count > i)
                                 {
@@ -223,7 +223,7 @@ namespace PnToModbusConfigurationTool.ViewModels
 
                         // Set before sending, so OnUdpData reads the reply as a write
                         // acknowledgement.
-                        LastWriteCommand = "pn2et";
+                        LastWriteCommand = LiCommando.WriteDeviceInfo;
                         _activedClient.ToData(data);
                         if (ServiceLocator.Ioc<ProgramPreferenceViewModel>().ShowDebug)
                         {
@@ -352,7 +352,7 @@ namespace PnToModbusConfigurationTool.ViewModels
 
         private string? ConvertToPortText(int? port)
         {
-            if (port == null || port == null)
+            if (port == null)
             {
                 return null;
             }
@@ -381,7 +381,7 @@ namespace PnToModbusConfigurationTool.ViewModels
             DispatcherService.Invoke(() =>
             {
                 UdpOutputs.Send($"--------------- begin ----------------", false);
-                UdpOutputs.Send((string?)$"建立与[{MainVM.TargetEndPoint.IPAddress.ToString() + ":" + MainVM.TargetEndPoint.Port.ToString()}]的连接中...", false);
+                UdpOutputs.Send($"建立与[{MainVM.TargetEndPoint.IPAddress.ToString() + ":" + MainVM.TargetEndPoint.Port.ToString()}]的连接中...", false);
             });
 
             SendHandshakeCommand();
@@ -427,7 +427,7 @@ namespace PnToModbusConfigurationTool.ViewModels
 
                 if (pts != null && pts.Header.IsNotEmpty())
                 {
-                    if (pts.Header.Equals("connect"))
+                    if (pts.Header.Equals(LiCommando.ReadConnect))
                     {
                         _logger.Info("Connected to host successfully.");
 
@@ -451,7 +451,7 @@ namespace PnToModbusConfigurationTool.ViewModels
 
                 if (pts != null && pts.Header.IsNotEmpty())
                 {
-                    if (pts.Header.Equals("pn2et"))
+                    if (pts.Header.Equals(LiCommando.WriteDeviceInfo))
                     {
                         if (pts.Content == "ok")
                         {
@@ -522,7 +522,7 @@ namespace PnToModbusConfigurationTool.ViewModels
         /// </summary>
         private void CloseConnectionIfTimeOut()
         {
-            Thread terSendHandshake = new Thread(new ThreadStart(() =>
+            Thread timeoutWatch = new Thread(new ThreadStart(() =>
             {
                 // wait for response
                 var count = 5;
@@ -552,13 +552,13 @@ namespace PnToModbusConfigurationTool.ViewModels
                     }
                 });
             }));
-            terSendHandshake.IsBackground = true;
-            terSendHandshake.Start();
+            timeoutWatch.IsBackground = true;
+            timeoutWatch.Start();
         }
 
         private void SendHandshakeCommand()
         {
-            LastReadCommand = "connect";
+            LastReadCommand = LiCommando.ReadConnect;
             _activedClient.ToData(LastReadCommand);
         }
 

@@ -183,7 +183,7 @@ namespace PnToModbusConfigurationTool.ViewModels
         public void Add()
         {
             // The list holds at most 100 mappings, as the message tells the user.
-            if (MainVM.COMSlotSettings.Count == 100)
+            if (MainVM.COMSlotSettings.Count == DeviceInfo.MappingCount)
             {
                 MessageBoxService.ShowMessage("最多只能添加100个。");
                 return;
@@ -278,7 +278,7 @@ namespace PnToModbusConfigurationTool.ViewModels
             {
                 // The same 100 limit applies here. Once it is reached, rows already pasted stay
                 // and CopiedItems is kept.
-                if (MainVM.COMSlotSettings.Count + 1 > 100)
+                if (MainVM.COMSlotSettings.Count + 1 > DeviceInfo.MappingCount)
                 {
                     MessageBoxService.ShowMessage("最多只能添加100个。");
                     UpdateListCount();

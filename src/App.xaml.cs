@@ -58,9 +58,8 @@ namespace PnToModbusConfigurationTool
         protected string GetVersion()
         {
             var assembly = Assembly.GetExecutingAssembly();
-            var versionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(assembly.Location);
             
-            return $"{assembly.GetName().Version.ToString(3)}";
+            return assembly.GetName().Version.ToString(3);
         }
 
         protected override void OnStartup(StartupEventArgs e)
@@ -86,8 +85,7 @@ namespace PnToModbusConfigurationTool
         private void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
             // 记录异常日志
-            var
-            exception = e.ExceptionObject as Exception;
+            var exception = e.ExceptionObject as Exception;
 
             if (exception != null)
             {

@@ -77,8 +77,7 @@ namespace PnToModbusConfigurationTool.Utils
         public static uint ConvertIpToHex(string ipAddressText)
         {
             var ip = IPAddress.Parse(ipAddressText);
-            var temp = BitConverter.ToString(ip.GetAddressBytes());
-            var hex = temp.Replace("-", "");
+            var hex = BitConverter.ToString(ip.GetAddressBytes()).Replace("-", "");
 
             return Convert.ToUInt32(hex, 16);
         }

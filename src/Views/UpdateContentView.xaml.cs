@@ -34,11 +34,10 @@ namespace PnToModbusConfigurationTool.Views
         void LoadRtfFile(string filePath)
         {
 
-            var rt = rtbUpdateLogs;
             if (File.Exists(filePath))
             {
                 // The range spans the whole document, so Load replaces any existing content.
-                TextRange range = new TextRange(rt.Document.ContentStart, rt.Document.ContentEnd);
+                TextRange range = new TextRange(rtbUpdateLogs.Document.ContentStart, rtbUpdateLogs.Document.ContentEnd);
                 using (FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read))
                 {
                     range.Load(fs, DataFormats.Rtf);

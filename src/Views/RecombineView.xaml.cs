@@ -16,14 +16,12 @@ using CheckBox = System.Windows.Controls.CheckBox;
 using DataObject = System.Windows.DataObject;
 using Environment = System.Environment;
 using MessageBox = System.Windows.MessageBox;
-using ListBox = DevExpress.Xpf.Editors.ListBoxEdit;
 using PnToModbusConfigurationTool.Models.Enums;
 using PnToModbusConfigurationTool.Models.POCO;
 using PnToModbusConfigurationTool.Models.Observable;
 using System.Windows.Media.Animation;
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.LayoutControl;
-using TextBox = DevExpress.Xpf.Editors.TextEdit;
 using PnToModbusConfigurationTool.ViewModels;
 namespace PnToModbusConfigurationTool.Views
 {
@@ -101,13 +99,13 @@ namespace PnToModbusConfigurationTool.Views
                 DockLayoutManager1.DockController.Dock(AddPanel);
                 // This puts the width back to 450, the value declared in the XAML, each time the
                 // panel is reopened from the toggle.
-                AddPanel.ItemWidth = new GridLength(450);
+                AddPanel.ItemWidth = DefaultItemWidth;
             }
             // The preference is read again and saved after every toggle. If Open returns null, the
             // choice lasts only for this session.
             var save = AppContext.ProgramPreferenceFactory.Open();
             if(save != null) {
-                save.HideNewPanel = showHideAddPanelFlag == 1 ? true : false;
+                save.HideNewPanel = showHideAddPanelFlag == 1;
                 AppContext.ProgramPreferenceFactory.Update(save);
             }
         }

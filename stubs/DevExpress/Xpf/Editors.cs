@@ -8,10 +8,6 @@ using DevExpress.Xpf.Grid;
 
 namespace DevExpress.Xpf.Editors
 {
-    public class ListBoxEdit : ListBox
-    {
-    }
-
     // TextBox refuses file drops and marks them handled; here they reach the DragEnter/Drop handlers.
     public class TextEdit : TextBox
     {

@@ -520,9 +520,6 @@ namespace PnToModbusConfigurationTool.ViewModels {
             ModbusParametersSettingGroup = new ObservableCollection<ModbusParameterSettingLayout>(loadObject.ModbusParameterSettings);
             COMSlotSettings = RelationMappingDictionary[ModbusType] = CopyCOMSlotSettingCollectionAndPatch(loadObject.COMSlotSettings);
             PnVendorInfo = loadObject.PnVendorInfo;
-            if (PnVendorInfo != null) {
-                _ = PnVendorInfo.Input;
-            }
         }
 
         private void SaveAutoConfigurations() {

@@ -64,7 +64,7 @@ namespace PnToModbusConfigurationTool.AppContext
         /// Fills the view model from the stored options. The values without a change handler come
         /// first, so the saves that LoadLastConfig and ShowDebug trigger store complete values.
         /// </summary>
-        public static void CopyFromViewModel(ProgramPreferenceViewModel viewModel, ProgramOptionSave save)
+        public static void CopyToViewModel(ProgramPreferenceViewModel viewModel, ProgramOptionSave save)
         {
             if (save == null) return;
 

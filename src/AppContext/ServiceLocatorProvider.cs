@@ -19,7 +19,7 @@ namespace PnToModbusConfigurationTool.AppContext
             services.AddSingleton(_ =>
             {
                 var viewModel = ViewModelSource.Create<ProgramPreferenceViewModel>();
-                ProgramPreferenceFactory.CopyFromViewModel(viewModel, ProgramPreferenceFactory.Open());
+                ProgramPreferenceFactory.CopyToViewModel(viewModel, ProgramPreferenceFactory.Open());
                 return viewModel;
             });
             _provider = services.BuildServiceProvider();

@@ -53,7 +53,7 @@ namespace PnToModbusConfigurationTool.ViewModels
         public void OnViewLoaded()
         {
             var opt = ProgramPreferenceFactory.CreateOrOpen();
-            ProgramPreferenceFactory.CopyFromViewModel(this, opt);
+            ProgramPreferenceFactory.CopyToViewModel(this, opt);
         }
 
         [Command]
